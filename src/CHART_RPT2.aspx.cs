@@ -8,13 +8,10 @@ using System.Web.UI.WebControls;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
-using DevExpress.Web;
 using DevExpress.Web.ASPxEditors;
-using DevExpress.Web.ASPxTabControl;
 using DevExpress.XtraCharts;
 using DevExpress.XtraCharts.Web;
 using DevExpress.Utils;
-using DevExpress.Data.Utils;
 
 public partial class CHART_RPT2 : System.Web.UI.Page
 {
@@ -88,6 +85,16 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         title.Indent = indent;//縮進的大小
 
         control.Titles.Add(title);
+    }
+    public void DrawChart(WebChartControl control, string name, ViewType type, DataTable table, string argumentMember, string valueMember)
+    {
+        Series series = new Series(name, type);
+        series.DataSource = table;
+        series.ArgumentDataMember = argumentMember;
+        series.ValueDataMembers.AddRange(new string[] { valueMember });
+        control.Series.Add(series);
+
+        PerformShowLabelsAction();
     }
     public void SetAxisX(WebChartControl control, bool isVisible, System.Drawing.StringAlignment aligment, string text, Color color, bool isAntialiasing, Font font)
     {

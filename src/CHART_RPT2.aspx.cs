@@ -207,20 +207,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         {
                             DataView dv2 = dvRPT2TIME;
                             dv2.RowFilter = " comcode='" + _date[j] + "'";
-                            DataTable UC_data = new DataTable();
-                            UC_data.Columns.Add("comcode", typeof(System.String));//會變成幾個門市名稱的Y軸
-                            UC_data.Columns.Add("sys_date", typeof(System.String));
-                            UC_data.Columns.Add("trn_count", typeof(System.Int32));
-                            UC_data.Columns.Add("sale_amount", typeof(System.Decimal));
-                            UC_data.Columns.Add("cash_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("gift_token_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("credit_card_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("bill_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("pay_cpnl_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("cpn_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("charge_amt", typeof(System.Decimal));
-                            UC_data.Columns.Add("check_amt", typeof(System.Decimal));
-                            UC_data = dv2.ToTable();
+                            DataTable UC_data = dv2.ToTable();
                             if (date_day <= 7)//如果是區間是七天以內
                             {
                                 if (KIND == "金額")
@@ -303,20 +290,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                 {
                     DataView dv2 = dvRPT2TIME;
                     dv2.RowFilter = " comcode='" + COMNO + "'";
-                    DataTable UC_data = new DataTable();
-                    UC_data.Columns.Add("comcode", typeof(System.String));//會變成幾個門市名稱的Y軸
-                    UC_data.Columns.Add("sys_date", typeof(System.String));
-                    UC_data.Columns.Add("trn_count", typeof(System.Int32));
-                    UC_data.Columns.Add("sale_amount", typeof(System.Decimal));
-                    UC_data.Columns.Add("cash_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("gift_token_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("credit_card_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("bill_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("pay_cpnl_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("cpn_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("charge_amt", typeof(System.Decimal));
-                    UC_data.Columns.Add("check_amt", typeof(System.Decimal));
-                    UC_data = dv2.ToTable();
+                    DataTable UC_data = dv2.ToTable();
                     if (COMNO.Equals("99"))
                     {
                         COMNO = "所有門市匯總";
@@ -330,7 +304,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         wsCls_storedat.NM_STORE = "";
                         wsCls_storedat.KEY_TEXT = "";
                         wsCls_storedat = cls_comm.GetPOS_NM_STORE(wsCls_storedat);
-                        COMNO = string.Format("{0}", wsCls_storedat.NM_STORE);
+                        COMNO = wsCls_storedat.NM_STORE;
                     }
 
                     if (date_day <= 7)
@@ -457,8 +431,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                     SqlDataSource4.SelectParameters.Add("NO_STORE", userStoreNo);
                 }
 
-                DataView _dvori = new DataView();
-                _dvori = (DataView)SqlDataSource4.Select(DataSourceSelectArguments.Empty);
+                DataView _dvori = (DataView)SqlDataSource4.Select(DataSourceSelectArguments.Empty);
                 if (_dvori.Count > 0)
                 {
                     DataTable _dt = _dvori.ToTable();
@@ -497,8 +470,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
             else
             { SqlDataSource2.SelectParameters.Add("STORE_NO", STORE_NO); }
             #endregion
-            DataView dv = new DataView();
-            dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+            DataView dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
             GetTimeRptDate(deBEGDT.Text, deENDDT.Text, cbKIND.Text.ToString(), STORE_NO, dv);
         }
         else
@@ -557,8 +529,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         { SqlDataSource2.SelectParameters.Add("STORE_NO", "9999"); } //2014/8/13
         else
         { SqlDataSource2.SelectParameters.Add("STORE_NO", STORE_NO); }
-        DataView dv = new DataView();
-        dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+        DataView dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
         
         cbCOMNO.SelectedIndex = 0;
         
@@ -616,8 +587,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         else
         { SqlDataSource2.SelectParameters.Add("STORE_NO", Store_No); }
 
-        DataView dv = new DataView();
-        dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+        DataView dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
 
         GetTimeRptDate(deBEGDT.Text, deENDDT.Text, cbKIND.Text.ToString(), Store_No, dv);
         #endregion
@@ -665,8 +635,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         else
         { SqlDataSource2.SelectParameters.Add("STORE_NO", Store_No); }                
 
-        DataView dv = new DataView();
-        dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
+        DataView dv = (DataView)SqlDataSource2.Select(DataSourceSelectArguments.Empty);
         GetTimeRptDate(deBEGDT.Text, deENDDT.Text, cbKIND.Text.ToString(), Store_No, dv);
         #endregion
     }

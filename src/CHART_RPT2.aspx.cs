@@ -132,7 +132,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         #region //DevExpress.XtraCharts +++++真實資料圖表+++++
         if (COMNO == "98")
         {
-            int amount = 0;
+            int customerCount = 0;
             int total = 0;
             try//20150623 14:02
             {
@@ -146,7 +146,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         //判斷客數終計
                         if (dc.ColumnName == "trn_count")
                         {
-                            amount = amount + int.Parse(dr[dc].ToString());
+                            customerCount = customerCount + int.Parse(dr[dc].ToString());
                         }
                         //判斷營業額
                         if (dc.ColumnName == "sale_amount")
@@ -155,7 +155,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         }
                     }
                 }
-                if (amount == 0 && total == 0)
+                if (customerCount == 0 && total == 0)
                 {
                     showAlert("無業績");                   
                     return;
@@ -166,7 +166,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                 dv1.RowFilter = " not comcode in ('99')";
                 DataTable UC_data1 = dv1.ToTable();
                 //UC_printR0710Bth 會變成有幾個一樣的comcode就畫幾次圖
-                List<string> _date = new List<string>();
+                List<string> _comcode = new List<string>();
                 string t1 = string.Empty;
 
                 // A)把不重複的comcode裝入_date
@@ -177,11 +177,11 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                     {
                         if (dc1.ColumnName == "comcode")
                         {
-                            string sDate = row1[dc1].ToString();
-                            if (sDate != t1)
+                            string sComcode = row1[dc1].ToString();
+                            if (sComcode != t1)
                             {
-                                _date.Add(sDate);
-                                t1 = sDate;
+                                _comcode.Add(sComcode);
+                                t1 = sComcode;
                             }
                         }
                     }
@@ -190,9 +190,9 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                 {
                     string stag = string.Empty;
                     string stag_text = string.Empty;
-                    for (int j = 0; j < _date.Count; j++)
+                    for (int j = 0; j < _comcode.Count; j++)
                     {
-                        stag = _date[j];
+                        stag = _comcode[j];
 
                         //找出所屬門市名稱
                         dblib.cPOS_NM_STORE wsCls_storedat = new dblib.cPOS_NM_STORE();
@@ -206,7 +206,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         #region //將資料填入CHART控制項
                         {
                             DataView dv2 = dvRPT2TIME;
-                            dv2.RowFilter = " comcode='" + _date[j] + "'";
+                            dv2.RowFilter = " comcode='" + _comcode[j] + "'";
                             DataTable UC_data = dv2.ToTable();
                             if (date_day <= 7)//如果是區間是七天以內
                             {
@@ -221,7 +221,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                                     //2019/04/24 改 客數
                                     DrawChart(WebChartControl1, stag_text, ViewType.Bar, UC_data, "sys_date", "trn_count");
                                     SetAxisX(WebChartControl1, true, System.Drawing.StringAlignment.Center, "日期", System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
-                                    SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", amount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
+                                    SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", customerCount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
                                 }
                             }
                             else
@@ -237,7 +237,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                                     //2019/04/24 改 客數
                                     DrawChart(WebChartControl1, stag_text, ViewType.ScatterLine, UC_data, "sys_date", "trn_count");
                                     SetAxisX(WebChartControl1, true, System.Drawing.StringAlignment.Center, "日期", System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
-                                    SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", amount), System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
+                                    SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", customerCount), System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
                                 }
                             }
                         }
@@ -253,7 +253,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
         }
         else//只會有一個comcode 一個圖
         {
-            int amount = 0;
+            int customerCount = 0;
             int total = 0;
             try//20150623 14:02
             {
@@ -269,7 +269,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         //判斷客數終計
                         if (dc.ColumnName == "trn_count")
                         {
-                            amount = amount + int.Parse(dr[dc].ToString());
+                            customerCount = customerCount + int.Parse(dr[dc].ToString());
                         }
                         //判斷營業額
                         if (dc.ColumnName == "sale_amount")
@@ -278,7 +278,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                         }
                     }
                 }
-                if (amount == 0 && total == 0)
+                if (customerCount == 0 && total == 0)
                 {
                     showAlert("無業績");                        
                     return;
@@ -320,7 +320,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                             //2019/04/24 改 客數
                             DrawChart(WebChartControl1, COMNO, ViewType.Bar, UC_data, "sys_date", "trn_count");
                             SetAxisX(WebChartControl1, true, System.Drawing.StringAlignment.Center, "日期", System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
-                            SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", amount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
+                            SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", customerCount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
                         }
                     }
                     else
@@ -336,7 +336,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                             //2019/04/24 改 客數
                             DrawChart(WebChartControl1, COMNO, ViewType.ScatterLine, UC_data, "sys_date", "trn_count");
                             SetAxisX(WebChartControl1, true, System.Drawing.StringAlignment.Center, "日期", System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
-                            SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", amount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
+                            SetAxisY(WebChartControl1, true, System.Drawing.StringAlignment.Center, string.Format("客數({0})", customerCount) , System.Drawing.Color.Red, true, new System.Drawing.Font("宋体", 12, System.Drawing.FontStyle.Bold));
                         }
                     }
                 }

@@ -384,7 +384,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
             }
 
             //2014/8/13
-            bool ChartRPT2 = false;
+            bool isHQUser = false;
             if (userStoreNo.Length > 0)
             {
                 SetStoreFilter(userStoreNo);
@@ -399,14 +399,14 @@ public partial class CHART_RPT2 : System.Web.UI.Page
             else
             {
                 userStoreNo = cls_comm.GetUserNO_STORE_HQ(Session["LoginUserId"].ToString());
-                ChartRPT2 = true;
+                isHQUser = true;
             }
 
             ASPxComboBox FindCont = this.FindControl<ASPxComboBox>("cbNO_STORE");
             if (FindCont != null)
             {
                 FindCont.SelectedIndex = 0;
-                if (ChartRPT2)
+                if (isHQUser)
                 {
                     FindCont.ReadOnly = true;
                     FindCont.ToolTip = "請從過濾條件來選取門市";
@@ -421,7 +421,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
             {
                 SqlDataSource4.SelectParameters.Clear();
 
-                if (ChartRPT2)
+                if (isHQUser)
                 {
                     SqlDataSource4.SelectCommand = "select ecr_floor from (select (NO_STORE+'; '+NM_STORE)'ecr_floor' ,m.IDX from dbo.POS_storedat m union all select '99; 全部門市' as ecr_floor ,(998)IDX union all select '98; 全部門市依門市' as ecr_floor ,(999)IDX)tt order by IDX";
                 }

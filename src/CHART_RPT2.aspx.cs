@@ -169,7 +169,7 @@ public partial class CHART_RPT2 : System.Web.UI.Page
                 List<string> _comcode = new List<string>();
                 string t1 = string.Empty;
 
-                // A)把不重複的comcode裝入_date
+                // A)把不重複的comcode裝入_comcode
                 //防止 取不到資料
                 foreach (DataRow row1 in UC_data1.Rows)
                 {
